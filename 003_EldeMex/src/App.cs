@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace EldeMex
+{
+    /// <summary>
+    /// Adds nothing to Application; the first window is set in the markup.
+    /// </summary>
+    public class App : Application
+    {
+    }
+}
