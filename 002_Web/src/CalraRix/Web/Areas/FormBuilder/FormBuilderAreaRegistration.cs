@@ -29,7 +29,7 @@ namespace CalraRix.Web.Areas.FormBuilder
             context.MapRoute(
                 null,
                 "FormBuilder/EditEntity/{name}/Edit/{id}",
-                new { action = "EditEtity", controller = "FormBuilder", id = UrlParameter.Optional },
+                new { action = "EditEntity", controller = "FormBuilder", id = UrlParameter.Optional },
                 new[] { "Insite.Admin.FormBuilder.Controllers" });
 
             // The constraint keeps {action} from matching names meant for other controllers,

@@ -1,0 +1,1 @@
+<%@ Application Inherits="CalraRix.Web.MvcApplication" Language="C#" %>
