@@ -5,7 +5,7 @@ namespace EldeMex
     /// <summary>
     /// Adds nothing to Application; the first window is set in the markup.
     /// </summary>
-    public class App : Application
+    public partial class App : Application
     {
     }
 }

@@ -11,6 +11,7 @@ using System.Net;
 using System.ServiceProcess;
 using System.Text;
 using System.Threading;
+using System.Web.Helpers;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml;

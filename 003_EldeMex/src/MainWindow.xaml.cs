@@ -4,8 +4,6 @@ using System.IO;
 using System.Net;
 using System.Windows;
 using System.Windows.Input;
-using EldeMex.Configuration;
-using IntegrationConfig.UI.WPF.Installer;
 
 namespace EldeMex
 {
