@@ -29,7 +29,7 @@ http {
 CONF
 trap 'kill $(jobs -p) 2>/dev/null; wait; rm -rf "$run"' EXIT
 trap 'exit 0' INT TERM
-MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$site" /socket=unix:"$run/fastcgi.sock" &
+fastcgi-mono-server4 /applications=/:"$site" /socket=unix:"$run/fastcgi.sock" &
 nginx -e stderr -p "$run" -c "$run/nginx.conf" &
 echo "Serving $site on http://127.0.0.1:$port/"
 wait
