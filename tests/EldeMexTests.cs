@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using EldeMex;
 using Xunit;
 
@@ -17,6 +18,22 @@ namespace Tests
 
             context.SqlIntegratedAuthentication = false;
             Assert.Equal("Server=db01;User Id=sa;Password=x;", context.BuildConnectionString());
+        }
+
+        [Fact]
+        public void Build_LaysOutTheSourceThatInstallCopiesBesideTheInstaller()
+        {
+            var configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
+            var source = Path.Combine(Repository.Root, "003_EldeMex", "src", "bin", configuration, "net48", "src");
+
+            Assert.Contains(@"CalraRix.Web\CalraRix.Web.csproj", File.ReadAllText(Path.Combine(source, "CalraRix.sln")));
+            Assert.True(File.Exists(Path.Combine(source, "CalraRix.Web", "bin", "CalraRix.Web.dll")));
+            Assert.False(Directory.Exists(Path.Combine(source, "CalraRix.Web", "obj")));
+            var appSettings = File.ReadAllText(Path.Combine(source, "CalraRix.Web", "config", "AppSettings.config"));
+            foreach (var key in new[] { "IdentityServerUrl", "IdentityServerRequireSsl", "Elasticsearch5ServerUrl" })
+            {
+                Assert.Contains(@"key=""" + key + @"""", appSettings);
+            }
         }
 
         [Fact]
