@@ -79,8 +79,8 @@ namespace NordeFen
             {
                 random.GetBytes(buffer);
             }
-            while (buffer[0] >= 252);
-            return buffer[0] % 9;
+            while (buffer[0] >= 250);
+            return buffer[0] % 10;
         }
 
         private static string GetTempFileName()
