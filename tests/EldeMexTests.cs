@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using EldeMex;
 using Xunit;
@@ -9,7 +10,7 @@ namespace Tests
     public class EldeMexTests
     {
         [Fact]
-        public void BuildConnectionString_UsesIntegratedSecurityOnlyWhenChosen()
+        public void BuildConnectionString_UsesIntegratedSecurityOnlyWhenChosenAndKeepsThePasswordWhole()
         {
             var context = new InstallContext { SqlServerName = "db01", SqlUserName = "sa", SqlPassword = "x" };
 
@@ -18,6 +19,11 @@ namespace Tests
 
             context.SqlIntegratedAuthentication = false;
             Assert.Equal("Server=db01;User Id=sa;Password=x;", context.BuildConnectionString());
+
+            context.SqlPassword = "pa;ss=word";
+            var login = new SqlConnectionStringBuilder(context.BuildConnectionString());
+            Assert.Equal("sa", login.UserID);
+            Assert.Equal("pa;ss=word", login.Password);
         }
 
         [Fact]

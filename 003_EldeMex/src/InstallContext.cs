@@ -1,7 +1,9 @@
 using System;
 using System.ComponentModel;
+using System.Data.Common;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text;
 
 namespace EldeMex
 {
@@ -112,11 +114,18 @@ namespace EldeMex
 
         public string BuildConnectionString()
         {
-            // False and null both use a SQL login. Values are joined as is, e.g. server "db01",
-            // user "sa", password "x" give "Server=db01;User Id=sa;Password=x;". No database is
-            // named, so the login's default applies.
-            var authorizationInfo = SqlIntegratedAuthentication == true ? "Integrated Security=true" : "User Id=" + SqlUserName + ";Password=" + SqlPassword;
-            return "Server=" + SqlServerName + ";" + authorizationInfo + ";";
+            // False and null both use a SQL login. Server "db01", user "sa", password "x" give
+            // "Server=db01;User Id=sa;Password=x;"; a value holding ';' or a quote is quoted. No
+            // database is named, so the login's default applies.
+            var authorizationInfo = SqlIntegratedAuthentication == true ? "Integrated Security=true" : KeyValue("User Id", SqlUserName) + ";" + KeyValue("Password", SqlPassword);
+            return KeyValue("Server", SqlServerName) + ";" + authorizationInfo + ";";
+        }
+
+        private static string KeyValue(string keyword, string value)
+        {
+            var builder = new StringBuilder();
+            DbConnectionStringBuilder.AppendKeyValuePair(builder, keyword, value);
+            return builder.ToString();
         }
     }
 }
