@@ -93,12 +93,12 @@ namespace EldeMex
                 var request = WebRequest.Create("https://artifacts.elastic.co/downloads/elasticsearch/elasticsearch-" + this.MainWindow.InstallContext.ElasticSearchVersion + ".zip") as HttpWebRequest;
                 request.Method = "HEAD";
                 var response = request.GetResponse() as HttpWebResponse;
-                response.Close();
 
                 if (response.StatusCode != HttpStatusCode.OK)
                 {
                     exists = false;
                 }
+                response.Close();
             }
             catch (WebException)
             {
