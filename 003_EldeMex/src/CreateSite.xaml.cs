@@ -314,17 +314,25 @@ namespace EldeMex
                 string arguments;
 
                 // Creates a self-signed RSA 4096 certificate valid for 3650 days. -nodes leaves
-                // the key file unencrypted until it is packed into the PKCS#12 file below.
-                arguments = "/c " + opensslFolderPath + @"\bin\openssl.exe req -new -newkey rsa:4096 -days 3650 -nodes -x509 -subj ""/C=US/ST=MN/L=Minneapolis/O=Online/CN=insiteidentity"" -keyout " + opensslKeyPath + " -out " + opensslCrtPath;
+                // the key file unencrypted until it is packed into the PKCS#12 file below. cmd /c
+                // strips the outermost pair of quotes, so the whole command is wrapped once more
+                // to keep the quoted exe and file paths intact.
+                arguments = @"/c """"" + opensslFolderPath + @"\bin\openssl.exe"" req -new -newkey rsa:4096 -days 3650 -nodes -x509 -subj ""/C=US/ST=MN/L=Minneapolis/O=Online/CN=insiteidentity"" -keyout """ + opensslKeyPath + @""" -out """ + opensslCrtPath + @"""""";
                 LogMessage("About to run: " + arguments, "CreatePfxFile");
                 var result = SystemHelper.ExecuteApplication("cmd.exe", arguments, environmentVariables);
                 LogMessage("Result was: " + result, "CreatePfxFile");
 
-                arguments = "/c " + opensslFolderPath + @"\bin\openssl.exe pkcs12 -export -in " + opensslCrtPath + " -inkey " + opensslKeyPath + " -out " + opensslPkcs12Path + " -password pass:" + opensslPassword;
+                arguments = @"/c """"" + opensslFolderPath + @"\bin\openssl.exe"" pkcs12 -export -in """ + opensslCrtPath + @""" -inkey """ + opensslKeyPath + @""" -out """ + opensslPkcs12Path + @""" -password pass:" + opensslPassword + @"""";
                 // The password is masked in the log. It still appears in the process command line.
                 LogMessage("About to run: " + arguments.Replace(opensslPassword, "********"), "CreatePfxFile");
                 result = SystemHelper.ExecuteApplication("cmd.exe", arguments, environmentVariables);
                 LogMessage("Result was: " + result, "CreatePfxFile");
+
+                // The temp file already exists empty, so a zero length means openssl wrote no PFX.
+                if (new FileInfo(opensslPkcs12Path).Length == 0)
+                {
+                    throw new InvalidOperationException("Unable to generate the PFX file: " + result);
+                }
 
                 // Overwrites any existing certificate at the output path.
                 File.Copy(opensslPkcs12Path, outputPath, true);
