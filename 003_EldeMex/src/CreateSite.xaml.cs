@@ -8,6 +8,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Management;
 using System.Net;
+using System.Security;
 using System.ServiceProcess;
 using System.Text;
 using System.Threading;
@@ -898,14 +899,14 @@ namespace EldeMex
             // "Initial Catalog=" is appended straight after BuildConnectionString(), so that
             // string must end with ';'. Example: "Data Source=.;Integrated Security=true;" gives
             // "...;Initial Catalog=Shop;MultipleActiveResultSets=true;". All three entries are the
-            // same apart from their names.
+            // same apart from their names, and each value is escaped for XML.
             var contents = @"<connectionStrings>
-  <add name=""JalnoTec.Commerce"" connectionString=""" + MainWindow.InstallContext.BuildConnectionString() +
-            @"Initial Catalog=" + MainWindow.InstallContext.SqlDatabaseName + @";MultipleActiveResultSets=true;"" providerName=""System.Data.SqlClient"" />
-  <add name=""JalnoTec.Commerce.Admin"" connectionString=""" + MainWindow.InstallContext.BuildConnectionString() +
-            @"Initial Catalog=" + MainWindow.InstallContext.SqlDatabaseName + @";MultipleActiveResultSets=true;"" providerName=""System.Data.SqlClient"" />
-  <add name=""JalnoTec.Commerce.Extensions"" connectionString=""" + MainWindow.InstallContext.BuildConnectionString() +
-            @"Initial Catalog=" + MainWindow.InstallContext.SqlDatabaseName + @";MultipleActiveResultSets=true;"" providerName=""System.Data.SqlClient"" />
+  <add name=""JalnoTec.Commerce"" connectionString=""" + SecurityElement.Escape(MainWindow.InstallContext.BuildConnectionString() +
+            @"Initial Catalog=" + MainWindow.InstallContext.SqlDatabaseName + @";MultipleActiveResultSets=true;") + @""" providerName=""System.Data.SqlClient"" />
+  <add name=""JalnoTec.Commerce.Admin"" connectionString=""" + SecurityElement.Escape(MainWindow.InstallContext.BuildConnectionString() +
+            @"Initial Catalog=" + MainWindow.InstallContext.SqlDatabaseName + @";MultipleActiveResultSets=true;") + @""" providerName=""System.Data.SqlClient"" />
+  <add name=""JalnoTec.Commerce.Extensions"" connectionString=""" + SecurityElement.Escape(MainWindow.InstallContext.BuildConnectionString() +
+            @"Initial Catalog=" + MainWindow.InstallContext.SqlDatabaseName + @";MultipleActiveResultSets=true;") + @""" providerName=""System.Data.SqlClient"" />
 </connectionStrings>";
 
             var connectionStringsFile = new FileInfo(Path.Combine(MainWindow.InstallContext.InstallLocation, "CalraRix.Web", "config", "connectionStrings.config"));
