@@ -38,7 +38,10 @@ namespace NordeFen
 
             // Blocks until the child exits, so callers can read its output files right after this
             // returns.
-            Process.Start(psi)?.WaitForExit();
+            using (var process = Process.Start(psi))
+            {
+                process?.WaitForExit();
+            }
         }
     }
 }

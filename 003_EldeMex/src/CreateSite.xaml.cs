@@ -1062,12 +1062,17 @@ namespace EldeMex
                 CreateNoWindow = true
             };
 
-            var process = Process.Start(processStartInfo);
-            // ReSharper disable once PossibleNullReferenceException
-            var error = process.StandardError.ReadToEnd();
-            process.WaitForExit();
+            using (var process = Process.Start(processStartInfo))
+            {
+                // Standard output is drained in the background, so a full pipe cannot block the
+                // child while standard error is read to its end.
+                // ReSharper disable once PossibleNullReferenceException
+                process.BeginOutputReadLine();
+                var error = process.StandardError.ReadToEnd();
+                process.WaitForExit();
 
-            return error;
+                return error;
+            }
         }
 
         private void ButtonBrowseWebsite_OnClick(object sender, RoutedEventArgs e)

@@ -55,16 +55,17 @@ namespace EldeMex
                 }
             }
 
-            var proc = Process.Start(processStartInfo);
+            using (var proc = Process.Start(processStartInfo))
+            {
+                // Important that we ReadToEnd for the output before WaitForExit
+                var result = proc.StandardError.ReadToEnd();
 
-            // Important that we ReadToEnd for the output before WaitForExit
-            var result = proc.StandardError.ReadToEnd();
+                proc.WaitForExit();
 
-            proc.WaitForExit();
-
-            // Only stderr is returned and the exit code is not read, so a failing process that
-            // writes nothing to stderr yields an empty string.
-            return result;
+                // Only stderr is returned and the exit code is not read, so a failing process that
+                // writes nothing to stderr yields an empty string.
+                return result;
+            }
         }
 
         #endregion
