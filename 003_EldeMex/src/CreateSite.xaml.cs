@@ -581,10 +581,10 @@ namespace EldeMex
                     var baseUrl = "*:80:" + MainWindow.InstallContext.IisSiteUrl;
                     var folderName = Path.Combine(MainWindow.InstallContext.InstallLocation, "CalraRix.Web");
 
-                    var filialbook = serverManager.Sites.Add(name, "http", baseUrl, folderName);
+                    var site = serverManager.Sites.Add(name, "http", baseUrl, folderName);
                     // The root application is given a pool named after the site. If that pool does
                     // not exist, it is created below in the same commit.
-                    filialbook.Applications["/"].ApplicationPoolName = name;
+                    site.Applications["/"].ApplicationPoolName = name;
 
                     // An existing pool with the same name, compared without regard to case, is
                     // reused and its settings are left unchanged.
