@@ -361,15 +361,15 @@ namespace EldeMex
                 {
                     // Only <add> elements under the root <appSettings> element are looked at.
                     // Entries with no key or no value attribute are skipped.
-                    XmlAttribute keyAtribute = appSetting.Attributes?["key"];
-                    if (keyAtribute != null)
+                    XmlAttribute keyAttribute = appSetting.Attributes?["key"];
+                    if (keyAttribute != null)
                     {
-                        if (keyAtribute.Value == "IdentityServerCertificatePassword")
+                        if (keyAttribute.Value == "IdentityServerCertificatePassword")
                         {
-                            XmlAttribute valueAtribute = appSetting.Attributes?["value"];
-                            if (valueAtribute != null)
+                            XmlAttribute valueAttribute = appSetting.Attributes?["value"];
+                            if (valueAttribute != null)
                             {
-                                valueAtribute.Value = certificatePassword;
+                                valueAttribute.Value = certificatePassword;
                             }
                         }
                     }
