@@ -21,8 +21,7 @@ public partial class QuickPing : Page
                 timeOutSource.Token,
                 Context.Request.TimedOutToken,
                 Context.Response.ClientDisconnectedToken);
-            var results = await DependencyLocator.Current.GetInstance<IHealthCheckManager>().CheckHealth(cancellationTokenSource.Token);
-            HealthCheckResults = results;
+            HealthCheckResults = await DependencyLocator.Current.GetInstance<IHealthCheckManager>().CheckHealth(cancellationTokenSource.Token);
         }));
     }
 }
